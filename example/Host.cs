@@ -19,7 +19,16 @@ public static class Host
         Start();
         foreach (string step in args)
         {
-            if (!Step(step))
+            bool known;
+            try
+            {
+                known = Step(step);
+            }
+            catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException)
+            {
+                known = false;
+            }
+            if (!known)
             {
                 Console.WriteLine("unknown step: " + step);
                 return 2;

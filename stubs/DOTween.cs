@@ -13,7 +13,7 @@ public enum Ease { OutQuad, InBack, OutBack }
 /// <summary>Plays by itself from the frame it is made, unless it is put into a Sequence.</summary>
 public class Tween
 {
-    const float Tolerance = 1e-4f;
+    internal const float Tolerance = 1e-4f;
     internal float duration;
     internal Ease ease = Ease.OutQuad;
     internal bool nested;
@@ -60,8 +60,6 @@ public class Tween
             _ => 1 - (1 - x) * (1 - x),
         });
     }
-
-    internal static bool Reached(float t, float at) => t >= at - Tolerance;
 }
 
 /// <summary>Its own time runs linearly; appended tweens start one after another.</summary>
@@ -103,7 +101,7 @@ public class Sequence : Tween
         for (int i = 0; i < items.Count; i++)
         {
             (float at, Tween tween, Action callback) = items[i];
-            if (end || Reached(t, at))
+            if (end || t >= at - Tolerance)
             {
                 if (tween != null)
                 {

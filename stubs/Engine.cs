@@ -79,7 +79,7 @@ public class GameObject : Object
         components.Add(component);
         if (activeInHierarchy)
         {
-            component.Send("Awake", null);
+            component.Send("Awake");
         }
         return component;
     }
@@ -101,7 +101,7 @@ public class GameObject : Object
     /// <summary>Awake for the components that have not had it, then for the active children.</summary>
     void Wake()
     {
-        Send("Awake", null);
+        Send("Awake");
         foreach (Transform child in transform.children.ToArray())
         {
             if (child.gameObject.activeSelf)
@@ -111,7 +111,7 @@ public class GameObject : Object
         }
     }
 
-    internal void Send(string message, object argument)
+    internal void Send(string message, object argument = null)
     {
         foreach (Component c in components.ToArray())
         {
@@ -124,7 +124,7 @@ public class GameObject : Object
         if (!dead)
         {
             destroying = true;
-            Send("OnDestroy", null);
+            Send("OnDestroy");
             foreach (Transform child in transform.children.ToArray())
             {
                 child.gameObject.DestroyNow();
@@ -161,7 +161,7 @@ public class Component : Object
 
     /// <summary>Calls a message method such as Update by name, as Unity does: Awake once, the others
     /// only after it. An exception is logged.</summary>
-    internal void Send(string message, object argument)
+    internal void Send(string message, object argument = null)
     {
         if (message == "Awake" ? awoken : !awoken)
         {
@@ -311,7 +311,7 @@ public static class Engine
             {
                 if (go && go.activeInHierarchy && c is Behaviour { enabled: true })
                 {
-                    c.Send(message, null);
+                    c.Send(message);
                 }
             }
         }

@@ -84,7 +84,7 @@ public static class Time
 public static class Debug
 {
     public static void Log(object message) => Console.WriteLine(message);
-    public static void LogWarning(object message) => Console.WriteLine(message);
+    public static void LogWarning(object message) => Log(message);
     public static void LogException(Exception exception) => Console.WriteLine(exception);
 }
 

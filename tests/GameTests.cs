@@ -67,10 +67,11 @@ public class GameTests
         Touch(0, TouchPhase.Stationary, 1716);
         Assert.Equal((-1, 1), (Math.Round(red.transform.up.x, 3), blue.transform.up.y));
         Assert.Equal(1 - (Math.Exp(1 / 6.0) - 1), red.cannon.transform.localScale.y, 3);
-        Assert.Equal(3, red.shootTip.GetComponent<LineRenderer>().GetPosition(1).x, 3);
+        var line = red.shootTip.GetComponent<LineRenderer>();
+        Assert.Equal(3, line.GetPosition(1).x, 3);
         Touch(0, TouchPhase.Moved, 1824);
         Touch(0, TouchPhase.Moved, 1824);
-        Assert.Equal(0.5f, red.shootTip.GetComponent<LineRenderer>().GetPosition(1).x, 3);
+        Assert.Equal(0.5f, line.GetPosition(1).x, 3);
     }
 
     [Fact]
