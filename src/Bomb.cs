@@ -85,7 +85,7 @@ public class Bomb : MonoBehaviour {
         SpriteRenderer explosionRender = explosion.AddComponent<SpriteRenderer>();
         explosionRender.sprite = explosionSprite;
         explosionRender.sortingOrder = SpriteRenderConstant.vfxSortingOrder;
-        explosionSound.PlayOneShot(GetComponentInParent<AudioSource>());
+        explosionSound.PlayOneShot(Game.instance.globalSoundEffectSource);
 
         Sequence s = DOTween.Sequence();
         // Grows to explosionRadius * 2 in 0.1 s, which is 1 for the default radius of 0.5.

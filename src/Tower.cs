@@ -46,8 +46,9 @@ public class Tower : MonoBehaviour
 
     private void Shoot()
     {
-        // A weak drag fires nothing and the tower stays usable.
-        if (force.magnitude < shootMinForce)
+        // A locked tower fires nothing, so a second finger on it cannot fire again. A weak drag
+        // fires nothing and the tower stays usable.
+        if (!canUse || force.magnitude < shootMinForce)
         {
             return;
         }

@@ -78,7 +78,9 @@ public class GameTests
     public void ReleaseFiresBombAwayFromFingerAndLocksTower()
     {
         RedTurn();
+        Touch(1, TouchPhase.Began, 1608);
         Run(RedShot);
+        Touch(1, TouchPhase.Ended, 1770);
         Rigidbody2D bomb = red.bulletParent.transform.children.Single().GetComponent<Rigidbody2D>();
         Assert.True(bomb.velocity.x < -20 && !red.canUse);
         Assert.Contains("♪ shoot\n♪ fuse\n", output.ToString());
@@ -106,7 +108,7 @@ public class GameTests
         Assert.True(Until(() => !bomb, 0.5f));
         Vector2 away = ((Vector2)(game.ball.transform.position - bomb.position)).normalized;
         Assert.Equal(0, Vector2.Distance(game.ball.GetComponent<Rigidbody2D>().velocity, away * 15), 3);
-        Assert.True(Find("explosion") && game.turnInProgress);
+        Assert.True(Find("explosion") && game.turnInProgress && game.globalSoundEffectSource.isPlaying);
         Assert.Contains("♪ explosion", output.ToString());
         Assert.True(Until(() => shake == 2, 0.1f) && Until(() => shake == 0, 0.5f));
     }
