@@ -41,11 +41,11 @@ public class Bomb : MonoBehaviour {
             rb.drag = 1 / (lifeTime - t + Mathf.Epsilon);
         }
         
-        Collider2D[] touchedColliders = Physics2D.OverlapCircleAll(transform.position, explosionRadius, (int)explosionLayer);
+        Collider2D[] touchedColliders = Physics2D.OverlapCircleAll(transform.position, explosionRadius, explosionLayer);
 
         foreach (Collider2D ch in touchedColliders)
         {
-            Vector2 dir = (Vector2)(ch.transform.position - transform.position).normalized;
+            Vector2 dir = (ch.transform.position - transform.position).normalized;
             // Each collider in the radius gets a fixed impulse pointing away from the bomb centre.
             // It needs an attached Rigidbody2D.
             ch.attachedRigidbody.AddForce(dir * explosionForce, ForceMode2D.Impulse);
@@ -61,11 +61,11 @@ public class Bomb : MonoBehaviour {
     {
         if(((1 << collision.collider.gameObject.layer) & explosionLayer.value) > 0)
         {
-            Collider2D[] touchedColliders = Physics2D.OverlapCircleAll(transform.position, explosionRadius, (int)explosionLayer);
+            Collider2D[] touchedColliders = Physics2D.OverlapCircleAll(transform.position, explosionRadius, explosionLayer);
 
             foreach (Collider2D ch in touchedColliders)
             {
-                Vector2 dir = (Vector2)(ch.transform.position - transform.position).normalized;
+                Vector2 dir = (ch.transform.position - transform.position).normalized;
                 ch.attachedRigidbody.AddForce(dir * explosionForce, ForceMode2D.Impulse);
             }
 

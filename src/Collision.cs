@@ -20,15 +20,13 @@ public class Collision : MonoBehaviour {
     {
         for (int i = 0; i < collisionPieceNum; i++)
         {
-            float randomAngle = 0;
-
             GameObject collisionObject = new GameObject(string.Format("piece{0}", i));
             SpriteRenderer sr = collisionObject.AddComponent<SpriteRenderer>();
             sr.transform.parent = transform;
             sr.transform.localPosition = Vector3.zero;
             // Each piece gets its own angle sector. With 5 pieces each sector is 72°, so piece 2
             // falls in [144, 216). The division is integer division.
-            randomAngle = Random.Range(360 / collisionPieceNum * i, 360 / collisionPieceNum * (i + 1));
+            float randomAngle = Random.Range(360 / collisionPieceNum * i, 360 / collisionPieceNum * (i + 1));
             sr.transform.Rotate(transform.forward, randomAngle);
             sr.transform.localScale = Vector3.one * Random.Range(0.6f, 1.2f);
             sr.sprite = collisionPiece;

@@ -32,12 +32,11 @@ public class ShootTip : MonoBehaviour
         RaycastHit2D hit = Physics2D.Raycast(transform.position, dir, maxLength, detectionLayerMask);
         if(hit.collider != null)
         {
-            float distance = hit.distance;
-            lineRenderer.SetPosition(1, (Vector3)((Vector2)transform.position + dir * distance));
+            lineRenderer.SetPosition(1, (Vector2)transform.position + dir * hit.distance);
         }
         else
         {
-            lineRenderer.SetPosition(1, (Vector3)((Vector2)transform.position + dir * maxLength));
+            lineRenderer.SetPosition(1, (Vector2)transform.position + dir * maxLength);
         }
     }
 }

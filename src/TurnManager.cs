@@ -31,7 +31,7 @@ public class TurnManager : MonoBehaviour
 		blueTower.SetUseable(false);
 
 		// 回合起始动画
-		var start = DG.Tweening.DOTween.Sequence();
+		var start = DOTween.Sequence();
 		// Red timeline: 0.8s tint, 0.6s banner in, sound, 0.4s hold, 0.6s banner out, about 2.4s
 		// total.
 		if (isRedTurn)
