@@ -43,12 +43,12 @@ public class Bomb : MonoBehaviour {
         
         Collider2D[] touchedColliders = Physics2D.OverlapCircleAll(transform.position, explosionRadius, explosionLayer);
 
-        foreach (Collider2D ch in touchedColliders)
+        foreach (Collider2D touchedCollider in touchedColliders)
         {
-            Vector2 dir = (ch.transform.position - transform.position).normalized;
+            Vector2 dir = (touchedCollider.transform.position - transform.position).normalized;
             // Each collider in the radius gets a fixed impulse pointing away from the bomb centre.
             // It needs an attached Rigidbody2D.
-            ch.attachedRigidbody.AddForce(dir * explosionForce, ForceMode2D.Impulse);
+            touchedCollider.attachedRigidbody.AddForce(dir * explosionForce, ForceMode2D.Impulse);
         }
         Destroy(gameObject);
     }
@@ -63,10 +63,10 @@ public class Bomb : MonoBehaviour {
         {
             Collider2D[] touchedColliders = Physics2D.OverlapCircleAll(transform.position, explosionRadius, explosionLayer);
 
-            foreach (Collider2D ch in touchedColliders)
+            foreach (Collider2D touchedCollider in touchedColliders)
             {
-                Vector2 dir = (ch.transform.position - transform.position).normalized;
-                ch.attachedRigidbody.AddForce(dir * explosionForce, ForceMode2D.Impulse);
+                Vector2 dir = (touchedCollider.transform.position - transform.position).normalized;
+                touchedCollider.attachedRigidbody.AddForce(dir * explosionForce, ForceMode2D.Impulse);
             }
 
             Destroy(gameObject);

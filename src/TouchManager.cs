@@ -32,10 +32,10 @@ public class TouchManager : MonoBehaviour
             {
                 targetTower.OnDrag(point);
             } else if((touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled) 
-                        && touchTowers.TryGetValue(touch.fingerId, out Tower tower1))
+                        && touchTowers.TryGetValue(touch.fingerId, out Tower releasedTower))
             {
 
-                tower1.OnDragEnd(point);
+                releasedTower.OnDragEnd(point);
                 // The finger's entry is removed on release so its id can be reused.
                 touchTowers.Remove(touch.fingerId);
             }
